@@ -13,16 +13,12 @@ namespace CompareExtensions.Example
         /// </summary>
         static int Main(string[] args)
         {
-            MethodInfo method = null;
-            if (args.Length > 0)
-            {
-                method = typeof(Compare).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == args[0] && m.GetParameters().Length == args.Length - 1);
-            }
+            MethodInfo[] methods = typeof(Compare).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+            MethodInfo method = methods.FirstOrDefault(m => args.Length > 0 && m.Name == args[0] && m.GetParameters().Length == args.Length - 1);
             if (method == null)
             {
                 Console.Error.WriteLine("Usage: Example.exe <method> [argument ...]; methods:");
-                foreach (MethodInfo m in typeof(Compare).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                foreach (MethodInfo m in methods)
                 {
                     Console.Error.WriteLine("  {0} {1}", m.Name, string.Join(" ", m.GetParameters().Select(p => p.Name)));
                 }
