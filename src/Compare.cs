@@ -112,10 +112,13 @@ namespace CompareExtensions.NativeTypes
 
             double doublePreviousDisplayVersion = CastStringToDouble(previousDisplayVersion);
             double doubleCurrentDisplayVersion = CastStringToDouble(currentDisplayVersion);
+            Version previousVersion = CastStringToVersion(previousDisplayVersion);
+            Version currentVersion = CastStringToVersion(currentDisplayVersion);
 
             // Despite the name, an installed version equal to the current one also counts, because
-            // this uses greater-or-equal.
-            bIsNewerVersion = IsGreaterOrEqual(doublePreviousDisplayVersion, doubleCurrentDisplayVersion);
+            // this uses greater-or-equal. Two dotted versions compare part by part, so "1.10" is
+            // newer than "1.9"; any other text compares as a decimal number.
+            bIsNewerVersion = ((previousVersion != null) && (currentVersion != null)) ? previousVersion >= currentVersion : IsGreaterOrEqual(doublePreviousDisplayVersion, doubleCurrentDisplayVersion);
             return bIsNewerVersion;
         }
 
@@ -173,6 +176,17 @@ namespace CompareExtensions.NativeTypes
                 }
             }
             return doubleValue;
+        }
+        private Version CastStringToVersion(string valueToCast)
+        {
+            Version version = null;
+            // Two to four whole-number parts; a missing build or revision part counts as 0, so
+            // "1.0" equals "1.0.0". Any other text gives null.
+            if (Version.TryParse(valueToCast, out version))
+            {
+                version = new Version(version.Major, version.Minor, Math.Max(version.Build, 0), Math.Max(version.Revision, 0));
+            }
+            return version;
         }
         private string RemoveInvalidDotsFromString(string stringToClean)
         {

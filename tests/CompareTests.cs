@@ -89,6 +89,8 @@ namespace CompareExtensions.Tests
         [Theory]
         [InlineData(1, "2.5", "2.5", true)]
         [InlineData(1, "2.4", "2.5", false)]
+        [InlineData(1, "1.10", "1.9", true)]
+        [InlineData(1, "1.9", "1.10", false)]
         [InlineData(0, "3.0", "2.5", false)]
         [InlineData("yes", "3.0", "2.5", false)]
         public void NewerDisplayVersionNeedsCompletedAndAtLeastVersion(object completed, string installed, string current, bool expected)
