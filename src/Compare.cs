@@ -67,11 +67,11 @@ namespace CompareExtensions.NativeTypes
             bool bPriorInstallComplete = isPriorInstallComplete(uninstRegPath);
             // Both registry reads happen before either result is checked, so the DisplayVersion
             // lookup runs even when the install is not complete.
-            bool bIsDisplayVersionGreaterThanCurr = isDisplayVersionGreatherThanCurrent(uninstRegPath, currentDisplayVersion);
+            bool bIsDisplayVersionAtLeastCurr = isDisplayVersionAtLeastCurrent(uninstRegPath, currentDisplayVersion);
 
             if (bPriorInstallComplete)
             {
-                if (bIsDisplayVersionGreaterThanCurr)
+                if (bIsDisplayVersionAtLeastCurr)
                 {
                     bIsNewerDisplayVersion = true;
                 }
@@ -105,7 +105,7 @@ namespace CompareExtensions.NativeTypes
         }
 
         #region Private Methods.
-        private bool isDisplayVersionGreatherThanCurrent(string UninstRegPath, string currentDisplayVersion)
+        private bool isDisplayVersionAtLeastCurrent(string UninstRegPath, string currentDisplayVersion)
         {
             bool bIsNewerVersion = false;
             string previousDisplayVersion = getValueFromHKEYLocalMachine(UninstRegPath, "DisplayVersion");
@@ -115,9 +115,9 @@ namespace CompareExtensions.NativeTypes
             Version previousVersion = CastStringToVersion(previousDisplayVersion);
             Version currentVersion = CastStringToVersion(currentDisplayVersion);
 
-            // Despite the name, an installed version equal to the current one also counts, because
-            // this uses greater-or-equal. Two dotted versions compare part by part, so "1.10" is
-            // newer than "1.9"; any other text compares as a decimal number.
+            // An installed version equal to the current one also counts. Two dotted versions
+            // compare part by part, so "1.10" is newer than "1.9"; any other text compares as a
+            // decimal number.
             bIsNewerVersion = ((previousVersion != null) && (currentVersion != null)) ? previousVersion >= currentVersion : IsGreaterOrEqual(doublePreviousDisplayVersion, doubleCurrentDisplayVersion);
             return bIsNewerVersion;
         }
